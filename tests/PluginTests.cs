@@ -140,7 +140,7 @@ namespace BoomboxValmeno.Tests
             BoomboxItem late = MakeBoombox();
             Engine.RunFrame();
 
-            Assert.Equal(2, early.musicAudios.Length);
+            Assert.Equal(Plugin.ValmenoClips, early.musicAudios);
             Assert.Equal(Plugin.ValmenoClips, late.musicAudios);
         }
 
