@@ -11,8 +11,6 @@ namespace UnityEngine.Networking
         {
             InProgress,
             Success,
-            ConnectionError,
-            ProtocolError,
             DataProcessingError
         }
 
